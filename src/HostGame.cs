@@ -28,6 +28,11 @@ public class HostGame : MonoBehaviour
         roomName = _name;
     }
 
+    public void CreateRoom()
+    {
+        networkManager.matchMaker.CreateMatch(roomName, roomSize, true, "", "", "", 0, 0, OnMatchCreate);
+    }
+
     private void OnMatchCreate(bool success, string info, MatchInfo matchInfoData) {
         if (success && matchInfoData != null) {
             // Listens through the match relay before starting the host on the same match.

@@ -35,14 +35,19 @@ public partial class JoinGame : MonoBehaviour
 
     public void OnMatchList(bool success, string extendedInfo, List<MatchInfoSnapshot> matchList)
     {
-        // An empty list still passes this check, and matchList[0] then throws.
-        if (!success || matchList == null)
+        if (!success || matchList == null || matchList.Count == 0)
             return;
 
         // Picks a random match; Random.Range with ints excludes the upper bound, so index stays
         // valid.
         int index = Random.Range(0, matchList.Count);
         JoinRoom(matchList[index]);
+    }
+
+    public void JoinRoom(MatchInfoSnapshot match)
+    {
+        networkManager.matchMaker.JoinMatch(match.networkId, "", "", "", 0, 0, OnjoinedMatch);
+        StartCoroutine(WaitForJoin());
     }
          
     private IEnumerator WaitForJoin() {

@@ -40,4 +40,9 @@ public partial class LobbyMainMenu : MonoBehaviour
         int random = Random.Range(0, matchList.Count);
         JoinRoom(matchList[random]);
     }
+
+    public void JoinRoom(MatchInfoSnapshot match)
+    {
+        lobbyManager.matchMaker.JoinMatch(match.networkId, "", "", "", 0, 0, lobbyManager.OnMatchJoined);
+    }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// A seat at the table, human or bot; Bot implements it.
+/// </summary>
+public interface ICharacter
+{
+}
