@@ -24,11 +24,17 @@ public static class Program
             return 1;
         }
 
+        void PrintLobby()
+        {
+            foreach (LobbyPlayer p in LobbyPlayerList._instance.playerListContentTransform.GetComponentsInChildren<LobbyPlayer>())
+            {
+                Console.WriteLine("lobby: " + p.playerName.text + " [" + p.ContinueWithBotsButton.GetComponentInChildren<Text>().text + "]");
+            }
+        }
         LobbyPlayer lobbyPlayer = Host(room);
-        Text button = lobbyPlayer.ContinueWithBotsButton.GetComponentInChildren<Text>();
-        Console.WriteLine("lobby: " + lobbyPlayer.playerName.text + " [" + button.text + "]");
+        PrintLobby();
         lobbyPlayer.ContinueWithBots();
-        Console.WriteLine("lobby: " + lobbyPlayer.playerName.text + " [" + button.text + "]");
+        PrintLobby();
 
         int shown = 0;
         for (int frame = 0; frame < 100000; frame++)

@@ -53,7 +53,6 @@ namespace UnityEngine.Networking
         NetworkIdentity identity => GetComponent<NetworkIdentity>();
 
         public bool isServer => NetworkServer.active && identity != null && identity.netId.Value != 0;
-        public bool isClient => identity != null && identity.netId.Value != 0;
         public bool isLocalPlayer => identity != null && identity.isLocalPlayer;
         public bool hasAuthority => identity != null && identity.connectionToClient != null;
         public NetworkInstanceId netId => identity.netId;
@@ -151,7 +150,6 @@ namespace UnityEngine.Networking
     public class NetworkManager : MonoBehaviour
     {
         public static NetworkManager singleton;
-        public GameObject playerPrefab;
         public NetworkMatch matchMaker;
         public MatchInfo matchInfo;
         public NetworkClient client;
@@ -181,11 +179,7 @@ namespace UnityEngine.Networking
             return client;
         }
 
-        internal virtual void AddPlayer(NetworkConnection conn)
-        {
-            conn.player = Instantiate(playerPrefab);
-            NetworkServer.Spawn(conn.player, conn, true);
-        }
+        internal virtual void AddPlayer(NetworkConnection conn) { }
 
         /// <summary>A client connected to the match; with no transport nothing reaches it.</summary>
         public NetworkClient StartClient(MatchInfo info)
@@ -265,7 +259,7 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Networking.Types
 {
-    public enum NetworkID : ulong { Invalid = ulong.MaxValue }
+    public enum NetworkID : ulong { }
 }
 
 namespace UnityEngine.Networking.Match

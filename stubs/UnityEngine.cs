@@ -18,12 +18,6 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-                Engine.Destroy(go);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
@@ -62,14 +56,9 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public T AddComponent<T>() where T : Component
+        public T AddComponent<T>() where T : Component, new()
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type type)
-        {
-            Component c = (Component)Activator.CreateInstance(type);
+            T c = new T();
             Attach(c);
             if (activeInHierarchy)
                 Engine.Awake(c);
@@ -241,7 +230,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Quaternion
@@ -369,8 +357,7 @@ namespace UnityEngine
 
     public class Sprite
     {
-        public Texture2D texture;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public class Renderer : Component
@@ -384,8 +371,7 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+        public Ray(Vector3 origin, Vector3 direction) { }
     }
 
     public struct RaycastHit
@@ -406,9 +392,8 @@ namespace UnityEngine
     /// <summary>No web here: the download is done at once, with a blank texture.</summary>
     public class WWW : IDisposable
     {
-        public string url;
         public Texture2D texture = new Texture2D(1, 1);
-        public WWW(string url) { this.url = url; }
+        public WWW(string url) { }
         public void Dispose() { }
     }
 
@@ -454,8 +439,6 @@ namespace UnityEngine
         }
 
         internal static int IndexOf(string name) => scenes.First(s => s.Value.name == name).Key;
-
-        internal static string NameOf(int index) => scenes[index].name;
 
         /// <summary>
         /// One frame: a scene load asked for, changed SyncVars delivered, Start, Update, coroutines; then
@@ -607,7 +590,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public int buildIndex;
-        public string name;
     }
 
     public static class SceneManager
@@ -616,7 +598,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene()
         {
-            return new Scene { buildIndex = Engine.activeScene, name = Engine.activeScene < 0 ? "" : Engine.NameOf(Engine.activeScene) };
+            return new Scene { buildIndex = Engine.activeScene };
         }
     }
 }

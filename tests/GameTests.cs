@@ -181,6 +181,7 @@ public class GameTests
             Assert.Equal(p.cards.OrderBy(c => Array.IndexOf(new[] { "hearts", "clubs", "diamonds", "spades" }, c.type)).ThenBy(c => c.value), p.cards);
         }
         Assert.Equal(52, GameManager.instance.GetAllPlayers().Values.SelectMany(p => p.cards).Select(c => c.type + c.value).Distinct().Count());
+        Assert.True(Local.cards.All(c => c.hasAuthority));
         Assert.True(Local.cards.Zip(Local.cards.Skip(1), (a, b) => a.transform.position.x < b.transform.position.x).All(x => x));
         // The seat after the dealer bet first, so the dealer bets last.
         Assert.Equal(new[] { 1, 1, 1 }, GameManager.instance.betsOnTable);
@@ -211,8 +212,9 @@ public class GameTests
         Hand(Left, "spades 2", "hearts 3");
         List<Card> mine = Hand(Local, "hearts 14", "clubs 9");
         Assert.True(Program.Run(() => Local.GetComponent<PlayerMove>().needToMove));
+        Right.GetComponent<PlayerMove>().CmdMove(Right.networkId, mine[1].networkId);
         Tap(mine[0]);
-        Assert.Contains(mine[0], Local.cards);
+        Assert.Equal(2, Local.cards.Count);
         Assert.True(Local.GetComponent<PlayerMove>().needToMove);
         Tap(mine[1]);
         Assert.DoesNotContain(mine[1], Local.cards);
@@ -243,8 +245,10 @@ public class GameTests
         Program.Run(() => false, 2);
         Assert.Equal(new[] { "0/0 1", "0/0 -10", "0/0 -10", "0/0 -10" }, new[] { Hud.self, Hud.right, Hud.across, Hud.left }.Select(s => Text(s, "Bet")));
         Local.GetComponent<PlayerDealer>().enabled = true;
-        Assert.True(Program.Run(() => GameManager.instance.gameState == GameManager.GameState.BETTING));
+        Assert.True(Program.Run(() => Local.GetComponent<PlayerBet>().needToBet));
         Assert.Equal(13, Local.cards.Count);
+        // The second round's first bettor is Across, after the first round's: Right bets after Local.
+        Assert.Equal(2, GameManager.instance.betsOnTable.Count);
     }
 
     [Fact]
@@ -329,7 +333,7 @@ public class GameTests
         Assert.Equal(4, Plays(new[] { "hearts 9", "spades 2" }, "hearts 4", "hearts 12").value);
         Assert.Equal(4, Plays(hearts, "hearts 4", "hearts 7").value);
         Assert.Equal(("spades", 5), Plays(hearts, "clubs 2", "spades 5", "spades 8") is Card s ? (s.type, s.value) : default);
-        Assert.Equal(("diamonds", 3), Plays(hearts, "clubs 9", "diamonds 3") is Card d ? (d.type, d.value) : default);
+        Assert.Equal(("diamonds", 3), Plays(hearts, "clubs 9", "diamonds 3", "diamonds 11") is Card d ? (d.type, d.value) : default);
     }
 
     [Fact]
