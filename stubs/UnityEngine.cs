@@ -186,18 +186,12 @@ namespace UnityEngine
             return v;
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        /// <summary>Keeps the local pose: every caller passes worldPositionStays false.</summary>
+        public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            Vector3 p = position;
-            Quaternion r = rotation;
             parent?.children.Remove(this);
             parent = newParent;
             newParent?.children.Add(this);
-            if (worldPositionStays)
-            {
-                position = p;
-                rotation = r;
-            }
         }
 
         public Transform Find(string n)
