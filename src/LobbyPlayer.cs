@@ -13,6 +13,8 @@ public class LobbyPlayer : NetworkLobbyPlayer {
 	public Image playerAvatar;
 	public Text playerName; 
 	public GameObject ContinueWithBotsButton;
+	// The avatar that loadImage last made, destroyed with its texture when the next one replaces it.
+	Sprite avatarSprite;
 
 	// Use this for initialization
 	void Start () {
@@ -125,9 +127,16 @@ public class LobbyPlayer : NetworkLobbyPlayer {
 		using (WWW www = new WWW(playerAvatarUrlString))
 		{
 			yield return www;
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			if (avatarSprite != null)
+			{
+				Destroy(avatarSprite.texture);
+				Destroy(avatarSprite);
+			}
 			// The sprite covers the whole downloaded texture, with its pivot at the bottom-left
 			// corner.
-			playerAvatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+			playerAvatar.sprite = avatarSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 		}
 	}
 }

@@ -22,6 +22,10 @@ public class PlayerUI : MonoBehaviour
 
     public GameObject betScreenPrefab;
 
+    // The photo that loadImage last made for each image, destroyed with its texture when the next
+    // one replaces it.
+    Dictionary<Image, Sprite> photos = new Dictionary<Image, Sprite>();
+
     void Start()
     {
     }
@@ -42,7 +46,8 @@ public class PlayerUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the sprite once the download finishes; the pivot is the bottom-left corner.
+    /// Replaces the sprite once the download finishes, destroying the photo it made before; the
+    /// pivot is the bottom-left corner.
     /// </summary>
     IEnumerator loadImage(Image profilePhoto, string url)
     {
@@ -50,7 +55,15 @@ public class PlayerUI : MonoBehaviour
         {
             yield return www;
 
-            profilePhoto.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            Sprite photo;
+            if (photos.TryGetValue(profilePhoto, out photo))
+            {
+                Destroy(photo.texture);
+                Destroy(photo);
+            }
+            profilePhoto.sprite = photos[profilePhoto] = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
         }
     }
 

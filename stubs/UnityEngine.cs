@@ -18,6 +18,15 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
+        /// <summary>What is alive: false once destroyed.</summary>
+        public static implicit operator bool(Object exists) => exists != null && !exists.destroyed;
+
+        /// <summary>Callers destroy only what they made at run time: textures and sprites.</summary>
+        public static void Destroy(Object obj)
+        {
+            obj.destroyed = true;
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
@@ -334,7 +343,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = 1f / 60f;
     }
 
-    public class Texture
+    public class Texture : Object
     {
         public int width, height;
     }
@@ -349,9 +358,10 @@ namespace UnityEngine
         public Texture mainTexture;
     }
 
-    public class Sprite
+    public class Sprite : Object
     {
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
+        public Texture2D texture { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Renderer : Component
@@ -383,10 +393,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No web here: the download is done at once, with a blank texture.</summary>
+    /// <summary>No web here: the download is done at once; each read of texture makes a new blank one.</summary>
     public class WWW : IDisposable
     {
-        public Texture2D texture = new Texture2D(1, 1);
+        public Texture2D texture => new Texture2D(1, 1);
         public WWW(string url) { }
         public void Dispose() { }
     }

@@ -110,6 +110,13 @@ public class GameTests
         Assert.Equal(1, LobbyPlayerList._instance.noOfPlayersConnected);
         Assert.Equal("Ann", host.playerName.text);
         Assert.Equal("JOIN", host.ContinueWithBotsButton.GetComponentInChildren<Text>().text);
+        // A new avatar replaces the last one, which is destroyed with its texture.
+        host.CmdPlayerAvatarUrlStringChanged("http://localhost/a.png");
+        Program.Run(() => false, 2);
+        Sprite first = host.playerAvatar.sprite;
+        host.CmdPlayerAvatarUrlStringChanged("http://localhost/b.png");
+        Program.Run(() => false, 2);
+        Assert.True(host.playerAvatar.sprite && !first && !first.texture);
     }
 
     [Fact]
@@ -258,7 +265,13 @@ public class GameTests
         Right.CmdPlayerNameChanged("Right");
         Across.CmdPlayerNameChanged("Across");
         Left.CmdPlayerNameChanged("Left");
+        Right.CmdPlayerAvatarUrlChanged("http://localhost/right.png");
         Program.Run(() => false, 2);
+        // The photo is loaded again every frame; each one destroys the last, with its texture.
+        Image photo = Hud.right.transform.Find("ProfilePhoto").GetComponent<Image>();
+        Sprite last = photo.sprite;
+        Program.Run(() => false, 1);
+        Assert.True(photo.sprite && photo.sprite != last && !last && !last.texture);
         Assert.Equal(new[] { "Ann", "Right", "Across", "Left" }, new[] { Hud.self, Hud.right, Hud.across, Hud.left }.Select(s => Text(s, "Name")));
         Assert.Equal(new[] { "0/0 0", "0/1 0" }, new[] { Hud.self, Hud.right }.Select(s => Text(s, "Bet")));
         Assert.True(Hud.betScreenPrefab.activeSelf);
