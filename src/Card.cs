@@ -33,10 +33,9 @@ public class Card : NetworkBehaviour {
     public override void OnStartClient() {
         base.OnStartClient();
 
-        (GetComponent<MeshRenderer>()).material.mainTexture = frontTexture;
-        string nId = GetComponent<NetworkIdentity>().netId.ToString();
-        networkId = nId;
-        GameManager.instance.RegisterCard(nId, this);
+        GetComponent<MeshRenderer>().material.mainTexture = frontTexture;
+        networkId = GetComponent<NetworkIdentity>().netId.ToString();
+        GameManager.instance.RegisterCard(networkId, this);
     }
 
     /// <summary>
@@ -44,8 +43,8 @@ public class Card : NetworkBehaviour {
     /// </summary>
     public void Throw(int pos) { 
         
-        float x = UnityEngine.Random.Range(-1f, 2f); ;
-        float y = UnityEngine.Random.Range(0f, 3f); ;
+        float x = UnityEngine.Random.Range(-1f, 2f);
+        float y = UnityEngine.Random.Range(0f, 3f);
 
         Ray ray = new Ray(new Vector3(x, y, -10), new Vector3(0, 0, 1));
         RaycastHit hit;
@@ -56,7 +55,7 @@ public class Card : NetworkBehaviour {
             randomPos = hit.point;
         }
 
-        float rot_z = UnityEngine.Random.Range(-50f, 50f); ;
+        float rot_z = UnityEngine.Random.Range(-50f, 50f);
 
         Vector3 cardPos = GameManager.instance.thrownedCardPositions[pos] .transform.position;
         // Each card already on the table pushes the next one 0.01 closer to the camera on z, so

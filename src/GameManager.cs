@@ -117,9 +117,8 @@ public class GameManager : MonoBehaviour {
     public void RegisterBot(Bot b, string behalfOf="-1") {
 		b.botId = bots.Count.ToString ();
 		bots.Add(b.botId, b);
-        Player p = null;
         // Bots take a seat in players with a null value, so callers of GetPlayer may get null.
-        players.Add(b.botId, p);
+        players.Add(b.botId, null);
     }
 
     public void RegisterCard(string networkId, Card c) {
@@ -150,8 +149,7 @@ public class GameManager : MonoBehaviour {
     /// Throws KeyNotFoundException for an unknown id.
     /// </summary>
     public Player GetPlayer(string networkId) {
-        Player p = players[networkId];
-        return p;
+        return players[networkId];
     }
 
     public Dictionary<string, Player> GetAllPlayers() {
@@ -159,24 +157,21 @@ public class GameManager : MonoBehaviour {
     }
 
     public Card GetCard(string networkId) {
-        Card c = cards[networkId];
-        return c;
+        return cards[networkId];
     }
 
     /// <summary>
     /// Returns the live dictionary, not a copy.
     /// </summary>
     public Dictionary<string, Card> GetAllCards() {
-        Dictionary<string, Card> cs = cards;
-        return cs;
+        return cards;
     }
 
     /// <summary>
     /// Throws if the player has no cards registered yet.
     /// </summary>
     public List<Card> GetPlayerCards(string playerNetworkId) {
-        List<Card> cs = playerCards[playerNetworkId];
-        return cs;
+        return playerCards[playerNetworkId];
     }
 
 }

@@ -41,7 +41,7 @@ public class GameMaster : NetworkBehaviour {
 
     public void CreateBot(Player p = null) {
 
-        GameObject bot = (GameObject)Instantiate(botPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+        GameObject bot = Instantiate(botPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         bot.GetComponent<Player>().isBot = true;
         // Spawning on the server replicates the bot to all clients.
         NetworkServer.Spawn(bot);
