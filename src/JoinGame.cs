@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
-public partial class JoinGame : MonoBehaviour 
+public class JoinGame : MonoBehaviour 
 {	
     private NetworkManager networkManager;
 
@@ -46,7 +46,7 @@ public partial class JoinGame : MonoBehaviour
 
     public void JoinRoom(MatchInfoSnapshot match)
     {
-        networkManager.matchMaker.JoinMatch(match.networkId, "", "", "", 0, 0, OnjoinedMatch);
+        networkManager.matchMaker.JoinMatch(match.networkId, "", "", "", 0, 0, OnJoinedMatch);
         StartCoroutine(WaitForJoin());
     }
          
@@ -58,7 +58,7 @@ public partial class JoinGame : MonoBehaviour
         }
     }
 
-    private void OnjoinedMatch(bool success, string info, MatchInfo matchInfoData) {
+    private void OnJoinedMatch(bool success, string info, MatchInfo matchInfoData) {
         if (success) {
             // Joining a match only makes sense on success; the client then connects with that
             // match info.

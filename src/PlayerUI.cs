@@ -75,7 +75,7 @@ public class PlayerUI : MonoBehaviour
     public void UpdatePlayerInfos()
     {
         // Needs all four nextPlayer links set; a null link throws.
-        string textBet = player.winningTurnInRound.ToString() + "/" + player.bet.ToString() + " " + player.scoresInGame.Sum(iten => iten.pointGain);
+        string textBet = player.winningTurnInRound.ToString() + "/" + player.bet.ToString() + " " + player.scoresInGame.Sum(item => item.pointGain);
 
         if (player.playerAvatarUrl != string.Empty)
         {
@@ -84,7 +84,7 @@ public class PlayerUI : MonoBehaviour
         self.transform.Find("Name").GetComponent<Text>().text = player.playerName;
         self.transform.Find("Bet").GetComponent<Text>().text = textBet;
 
-        textBet = player.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.bet.ToString() + " " + player.nextPlayer.scoresInGame.Sum(iten => iten.pointGain);
+        textBet = player.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.bet.ToString() + " " + player.nextPlayer.scoresInGame.Sum(item => item.pointGain);
 
         if (player.nextPlayer.playerAvatarUrl != string.Empty)
         {
@@ -93,7 +93,7 @@ public class PlayerUI : MonoBehaviour
         right.transform.Find("Name").GetComponent<Text>().text = player.nextPlayer.playerName;
         right.transform.Find("Bet").GetComponent<Text>().text = textBet;
 
-        textBet = player.nextPlayer.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.nextPlayer.bet.ToString() + " " + player.nextPlayer.nextPlayer.scoresInGame.Sum(iten => iten.pointGain);
+        textBet = player.nextPlayer.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.nextPlayer.bet.ToString() + " " + player.nextPlayer.nextPlayer.scoresInGame.Sum(item => item.pointGain);
 
         if (player.nextPlayer.nextPlayer.playerAvatarUrl != string.Empty)
         {
@@ -102,7 +102,7 @@ public class PlayerUI : MonoBehaviour
         across.transform.Find("Name").GetComponent<Text>().text = player.nextPlayer.nextPlayer.playerName;
         across.transform.Find("Bet").GetComponent<Text>().text = textBet;
 
-        textBet = player.nextPlayer.nextPlayer.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.nextPlayer.nextPlayer.bet.ToString() + " " + player.nextPlayer.nextPlayer.nextPlayer.scoresInGame.Sum(iten => iten.pointGain);
+        textBet = player.nextPlayer.nextPlayer.nextPlayer.winningTurnInRound.ToString() + "/" + player.nextPlayer.nextPlayer.nextPlayer.bet.ToString() + " " + player.nextPlayer.nextPlayer.nextPlayer.scoresInGame.Sum(item => item.pointGain);
 
         if (player.nextPlayer.nextPlayer.nextPlayer.playerAvatarUrl != string.Empty)
         {
