@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking.Match;
 
-public partial class LobbyMainMenu : MonoBehaviour
+public class LobbyMainMenu : MonoBehaviour
 {
     public LobbyManager lobbyManager;
 
